@@ -1,0 +1,5 @@
+#pragma warning disable
+#nullable enable
+
+#pragma warning restore
+#nullable restore

@@ -1,0 +1,64 @@
+using CommunityToolkit.Maui;
+using de.brirotor.Heilpraktiker.Model;
+using de.brirotor.Heilpraktiker.ViewModels;
+using de.brirotor.Heilpraktiker.Views;
+using Microsoft.AppCenter;
+using Microsoft.AppCenter.Analytics;
+using Microsoft.AppCenter.Crashes;
+using Microsoft.Maui.LifecycleEvents;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace de.brirotor.Heilpraktiker;
+
+public static class MauiProgram
+{
+	public static MauiApp CreateMauiApp()
+	{
+		// Set before the builder runs, so shared code sees the MAUI system type from the start.
+		Common.SystemConfiguration.CurrentSystemType = Common.SystemType.MAUI;
+
+		var builder = MauiApp.CreateBuilder()
+			.UseMauiApp<App>()
+			.UseMauiCommunityToolkit()
+			.ConfigureLifecycleEvents(appLifecycle =>
+			{
+			})
+			.ConfigureFonts(fonts =>
+			{
+				// Several Avenir alias names all map to the bundled Noto Sans files, so any of
+				// these font family names used in views resolves to a bundled font.
+				fonts.AddFont("notoSans_Regular.ttf", "Avenir");
+				fonts.AddFont("notoSans_Regular.ttf", "AvenirLTStd-Book");
+				fonts.AddFont("notoSans_Regular.ttf", "AvenirLTStd-Medium");
+				fonts.AddFont("notoSans_Regular.ttf", "Avenir-Book");
+				fonts.AddFont("notoSans_Regular.ttf", "Avenir-Roman");
+				fonts.AddFont("notoSans_Regular.ttf", "Avenir-Medium");
+				fonts.AddFont("notoSans_Bold.ttf", "Avenir-Heavy");				
+			});
+			
+		builder.Services.AddHttpClient();
+
+		builder.Services.AddSingleton<PruefungsListeViewModel>();
+		builder.Services.AddSingleton<SettingsViewModel>();
+
+		// The same view and view model are registered under nested routes, so the exam and
+		// question-list pages can be reached from results as well as directly.
+		builder.Services.AddTransientWithShellRoute<PruefungView, PruefungViewModel>("pruefung");
+		builder.Services.AddTransientWithShellRoute<PruefungView, PruefungViewModel>("auswertung/pruefung");
+		builder.Services.AddTransientWithShellRoute<AuswertungView, AuswertungViewModel>("auswertung");
+		builder.Services.AddTransientWithShellRoute<FrageListeView, FrageListeViewModel>("pruefung/frageListe");
+		builder.Services.AddTransientWithShellRoute<FrageListeView, FrageListeViewModel>("auswertung/pruefung/frageListe");
+		builder.Services.AddSingletonWithShellRoute<SettingsView, SettingsViewModel>("settings");
+		builder.Services.AddSingleton<DataService>();
+		builder.Services.AddSingleton<AppStoreService>();
+
+		var app = builder.Build();
+
+		// Runs synchronously after the container is built and before the app is returned, so the
+		// exam list refresh starts before any page is shown. GetService returns null if
+		// AppStoreService is not registered above.
+		app.Services.GetService<AppStoreService>().UpdatePruefungen();
+
+		return app;
+	}
+}
