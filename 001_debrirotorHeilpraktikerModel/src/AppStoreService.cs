@@ -3,7 +3,7 @@ using Plugin.InAppBilling;
 
 namespace de.brirotor.Heilpraktiker.Model;
 
-public class AppStoreService
+public partial class AppStoreService
 {
     private static AppStoreService instance;
 
@@ -140,7 +140,7 @@ public class AppStoreService
         return res;
     }
 
-    public async Task<bool> KaeufeWiederherstellen()
+    public partial async Task<bool> KaeufeWiederherstellen()
     {
         var billing = CrossInAppBilling.Current;
         try

@@ -21,6 +21,16 @@ namespace de.brirotor.Heilpraktiker.Model
 
 		internal string? FreeShopId { get; private set; }
 
+		/// <summary>
+		/// Address of the product list; the start and the tests may point it at another server.
+		/// </summary>
+		public static string ProduktlisteUrl { get; set; } = "https://trainer.example/app/produkte_v1.json";
+
+		/// <summary>
+		/// Address of the SOAP service that answers getUpdateTimes and getPruefung.
+		/// </summary>
+		public static string WebServiceUrl { get; set; } = "https://www.trainer.example/WebService/Soap/index.php";
+
 		internal static PruefungenDatabase Database
 		{
 			get
@@ -44,9 +54,9 @@ namespace de.brirotor.Heilpraktiker.Model
 		/// <summary>
 		/// Sets with IsGekauft null are not offered in the store and are hidden.
 		/// </summary>
-		public static IReadOnlyList<Pruefung> GetPruefungen() => Database.GetAllPruefungen().Where(p => p.IsGekauft != null).ToList();
+		public IReadOnlyList<Pruefung> GetPruefungen() => Database.GetAllPruefungen().Where(p => p.IsGekauft != null).ToList();
 
-		public static IPruefung? GetBearbeitungsPruefung(int id)
+		public IPruefung? GetBearbeitungsPruefung(int id)
 		{
 			Pruefung pruefung = GetPruefungen().FirstOrDefault(p => p.Id == id);
 			if (pruefung != null)
@@ -78,6 +88,7 @@ namespace de.brirotor.Heilpraktiker.Model
 					Monitor.Wait(lockedPruefungsIds);
 				}
 				lockedPruefungsIds.Add(id);
+				Monitor.PulseAll(lockedPruefungsIds);
 			}
 		}
 
@@ -90,6 +101,7 @@ namespace de.brirotor.Heilpraktiker.Model
 					return false;
 				}
 				lockedPruefungsIds.Add(id);
+				Monitor.PulseAll(lockedPruefungsIds);
 				return true;
 			}
 		}
@@ -108,9 +120,8 @@ namespace de.brirotor.Heilpraktiker.Model
 				{
 					Monitor.Wait(lockedPruefungsIds);
 				}
-				// Waiters in LockPruefungsId are woken only by a Pulse elsewhere; Remove alone
-				// does not wake them.
 				lockedPruefungsIds.Remove(id);
+				Monitor.PulseAll(lockedPruefungsIds);
 			}
 		}
 
@@ -127,6 +138,7 @@ namespace de.brirotor.Heilpraktiker.Model
 					return false;
 				}
 				lockedPruefungsIds.Remove(id);
+				Monitor.PulseAll(lockedPruefungsIds);
 				return true;
 			}
 		}
@@ -146,9 +158,7 @@ namespace de.brirotor.Heilpraktiker.Model
 				{
 					p.IsGekauft = true;
 					Database.SaveItem(p);
-                    // Invoked without a null check, so a subscriber must be attached before buying
-                    // or updating.
-                    PruefungChanged(this, new PruefungChangedEventArgs(p));
+                    PruefungChanged?.Invoke(this, new PruefungChangedEventArgs(p));
                 }
 			}
 			// Each single purchase lowers the remaining full-version price.
@@ -162,7 +172,7 @@ namespace de.brirotor.Heilpraktiker.Model
 				if (Connectivity.Current.NetworkAccess == NetworkAccess.Internet)
 				{
 					client.DefaultRequestHeaders.CacheControl = new CacheControlHeaderValue() { NoCache = true };
-					var shopIdsJson = await client.GetStringAsync(new Uri("https://trainer.example/app/produkte_v1.json"));
+					var shopIdsJson = await client.GetStringAsync(new Uri(ProduktlisteUrl));
 					shopIds = JsonConvert.DeserializeObject<List<string>>(shopIdsJson);
 
 					// The first product in the list is treated as the free entry set.
@@ -232,7 +242,7 @@ namespace de.brirotor.Heilpraktiker.Model
 					if (update)
 					{
 						Database.SaveItem(pruefung);
-                        PruefungChanged(this, new PruefungChangedEventArgs(pruefung));
+                        PruefungChanged?.Invoke(this, new PruefungChangedEventArgs(pruefung));
                     }
 				}
 
@@ -287,7 +297,7 @@ namespace de.brirotor.Heilpraktiker.Model
 									toFrage.IsBeantwortet = frage.IsBeantwortet;
 									foreach (Antwort toAntwort in toFrage.Antworten)
 									{
-										if (frage.Antworten.FirstOrDefault(a => a.Nr == toAntwort.Nr && a.FrageId == toAntwort.FrageId) is Antwort antwort)
+										if (frage.Antworten.FirstOrDefault(a => a.Nr == toAntwort.Nr && a.FrageId == toFrage.Id) is Antwort antwort)
 										{
 											toAntwort.IsGewaehlt = antwort.IsGewaehlt;
 										}
@@ -302,7 +312,7 @@ namespace de.brirotor.Heilpraktiker.Model
 						updateTimes.TryGetValue(pr.ShopId, out time);
 						pr.UpdateTime = time;
 						Database.SaveItem(pr);
-                        PruefungChanged(this, new PruefungChangedEventArgs(pr));
+                        PruefungChanged?.Invoke(this, new PruefungChangedEventArgs(pr));
                     }
                 }
 
@@ -378,7 +388,7 @@ namespace de.brirotor.Heilpraktiker.Model
 		{
 			string xml = @$"<?xml version=""1.0"" encoding=""UTF-8"" standalone=""no""?><SOAP-ENV:Envelope xmlns:SOAP-ENV=""http://schemas.xmlsoap.org/soap/envelope/"" xmlns:tns=""http://www.trainer.example/WebService/Soap"" xmlns:soap=""http://schemas.xmlsoap.org/wsdl/soap/"" xmlns:xsd=""http://www.w3.org/2001/XMLSchema"" xmlns:soapenc=""http://schemas.xmlsoap.org/soap/encoding/"" xmlns:wsdl=""http://schemas.xmlsoap.org/wsdl/"" xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"" ><SOAP-ENV:Body><mns:getUpdateTimes xmlns:mns=""urn:jalrera"" SOAP-ENV:encodingStyle=""http://schemas.xmlsoap.org/soap/encoding/""><ShopIds xsi:type=""tns:ShopIds"">{shopIds.Aggregate("", (res, s) => res + $"<ShopId xsi:type=\"xsd:string\">{s}</ShopId>")}</ShopIds></mns:getUpdateTimes></SOAP-ENV:Body></SOAP-ENV:Envelope>";
 
-			string url = @"https://www.trainer.example/WebService/Soap/index.php";
+			string url = WebServiceUrl;
 			string soapAction = @"https://www.trainer.example/WebService/Soap/service.wsdl";
 
 			HttpRequestMessage httpRequestMessage = new HttpRequestMessage(HttpMethod.Post, url);
@@ -419,7 +429,7 @@ namespace de.brirotor.Heilpraktiker.Model
 		private async Task<Pruefung?> DownloadPruefung(string shopId)
 		{
 			var xml = @$"<?xml version=""1.0"" encoding=""UTF-8"" standalone=""no""?><SOAP-ENV:Envelope xmlns:SOAP-ENV=""http://schemas.xmlsoap.org/soap/envelope/"" xmlns:tns=""http://www.trainer.example/WebService/Soap"" xmlns:soap=""http://schemas.xmlsoap.org/wsdl/soap/"" xmlns:xsd=""http://www.w3.org/2001/XMLSchema"" xmlns:soapenc=""http://schemas.xmlsoap.org/soap/encoding/"" xmlns:wsdl=""http://schemas.xmlsoap.org/wsdl/"" xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"" ><SOAP-ENV:Body><mns:getPruefung xmlns:mns=""urn:jalrera"" SOAP-ENV:encodingStyle=""http://schemas.xmlsoap.org/soap/encoding/""><id xsi:type=""xsd:string"">{shopId}</id><programm xsi:type=""xsd:string"">{"asd"}</programm></mns:getPruefung></SOAP-ENV:Body></SOAP-ENV:Envelope>";
-			string url = @"https://www.trainer.example/WebService/Soap/index.php";
+			string url = WebServiceUrl;
 			string soapAction = @"https://www.trainer.example/WebService/Soap/service.wsdl";
 
 			HttpRequestMessage httpRequestMessage = new HttpRequestMessage(HttpMethod.Post, url);

@@ -5,6 +5,13 @@ using System.Runtime.CompilerServices;
 namespace de.brirotor.Heilpraktiker.Model
 {
     /// <summary>
+    /// Marks the rows that PruefungenDatabase stores.
+    /// </summary>
+    public interface IDBType
+    {
+    }
+
+    /// <summary>
     /// Read-mostly view of an exam for the UI; Modus and CurrentFrageId remain writable for
     /// navigation.
     /// </summary>

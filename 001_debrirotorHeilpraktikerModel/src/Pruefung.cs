@@ -8,8 +8,13 @@ namespace de.brirotor.Heilpraktiker.Model
 {
     public enum Modus
     {
-        Pruefungsmodus,
-        Lernmodus
+        Pruefung,
+        Uebung,
+        /// <summary>
+        /// The exam list and the evaluation name the practice mode by what it offers: the answers
+        /// can be shown.
+        /// </summary>
+        Anzeigen = Uebung
     }
 }
 

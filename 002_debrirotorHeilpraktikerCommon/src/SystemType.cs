@@ -6,6 +6,7 @@ public enum SystemType
     /// Being first makes Windows the default SystemType.
     /// </summary>
     Windows,
-    iOS,
-    Android
+    IOS,
+    Android,
+    MAUI
 }
