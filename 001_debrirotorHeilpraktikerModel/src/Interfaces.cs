@@ -17,6 +17,11 @@ namespace de.brirotor.Heilpraktiker.Model
     /// </summary>
     public interface IPruefung
     {
+        /// <summary>
+        /// An exam without questions, used until the real one is loaded.
+        /// </summary>
+        static IPruefung Empty { get; } = new Pruefung { Titel = "", Fragen = new List<Frage>() };
+
         IReadOnlyList<IFrage> Fragen { get; }
         int Id { get; }
         string Titel { get; }

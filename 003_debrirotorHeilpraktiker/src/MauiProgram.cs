@@ -49,15 +49,16 @@ public static class MauiProgram
 		builder.Services.AddTransientWithShellRoute<FrageListeView, FrageListeViewModel>("pruefung/frageListe");
 		builder.Services.AddTransientWithShellRoute<FrageListeView, FrageListeViewModel>("auswertung/pruefung/frageListe");
 		builder.Services.AddSingletonWithShellRoute<SettingsView, SettingsViewModel>("settings");
-		builder.Services.AddSingleton<DataService>();
-		builder.Services.AddSingleton<AppStoreService>();
+		builder.Services.AddSingleton(DataService.Instance);
+		builder.Services.AddSingleton(AppStoreService.Instance);
+		builder.Services.AddSingleton<PruefungsListeView>();
 
 		var app = builder.Build();
 
 		// Runs synchronously after the container is built and before the app is returned, so the
 		// exam list refresh starts before any page is shown. GetService returns null if
-		// AppStoreService is not registered above.
-		app.Services.GetService<AppStoreService>().UpdatePruefungen();
+		// DataService is not registered above.
+		app.Services.GetService<DataService>().UpdatePruefungen();
 
 		return app;
 	}

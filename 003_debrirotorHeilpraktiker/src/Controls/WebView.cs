@@ -42,6 +42,7 @@ public class WebView : Microsoft.Maui.Controls.WebView
     public WebView()
     {
         Source = htmlWebViewSource;
+        Navigating += OnNavigating;
     }
 
     private static void OnBindingChanged(BindableObject bindable, object oldValue, object newValue)

@@ -48,8 +48,10 @@ namespace de.brirotor.Heilpraktiker.ViewModels
             if (query.TryGetValue("id", out var pid))
             {
                 // Expects the id as a string; a non-numeric id throws here.
-                var p = dataService.GetPruefung(int.Parse((string)pid));
-                if (p != null)
+                var p = dataService.GetBearbeitungsPruefung(int.Parse((string)pid));
+                // Shell applies the query again when the page is shown again after going back; the
+                // questions are added once.
+                if (p != null && p.Id != pruefung.Id)
                 {
                     this.pruefung = p;
                     foreach (var f in pruefung.Fragen)
@@ -72,7 +74,7 @@ namespace de.brirotor.Heilpraktiker.ViewModels
             var anzahlFragen = pruefung.Fragen.Count;
             var anzahlRichtig = pruefung.Fragen.Count(f => f.IsBeantwortet && f.IsRichtigBeantwortet);
             var anzahlFalsch = pruefung.Fragen.Count(f => f.IsBeantwortet && !f.IsRichtigBeantwortet);
-            var dauer = pruefung.Dauer;
+            var dauer = pruefung.CurrentDauer;
 
             this.AnzahlFragen = $"{anzahlFragen}";
             // Integer percentage, truncated: 2 of 3 right gives 66%. A zero question count divides

@@ -36,7 +36,7 @@ namespace de.brirotor.Heilpraktiker.ViewModels
             // Throws when the id is missing or no exam has that id.
             var pruefung =
                 ((query.TryGetValue("id", out var pruefungsId))
-                    ? dataService.GetPruefung(int.Parse((string)pruefungsId))
+                    ? dataService.GetBearbeitungsPruefung(int.Parse((string)pruefungsId))
                     : null)
                 ?? throw new ArgumentNullException(nameof(query));
 

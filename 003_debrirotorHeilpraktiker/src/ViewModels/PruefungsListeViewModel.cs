@@ -73,7 +73,7 @@ namespace de.brirotor.Heilpraktiker.ViewModels
                                 return;
                             }
 
-                            this.ongoingIapTask = this.appStoreService.KaufeVollversionAsync();
+                            this.ongoingIapTask = this.dataService.KaufeVollversionAsync();
                             this.NotifyPropertyChanged(nameof(IapOngoing));
                         }
 
@@ -144,7 +144,7 @@ namespace de.brirotor.Heilpraktiker.ViewModels
             this.ReloadCommand = new Command(async () =>
             {
                 IsReloading = true;
-                await this.appStoreService.UpdatePruefungen();
+                await this.dataService.UpdatePruefungen();
                 IsReloading = false;
 
             },
@@ -274,7 +274,7 @@ namespace de.brirotor.Heilpraktiker.ViewModels
                         return false;
                     }
   
-                    this.ongoingIapTask = AppStoreService.KaufePruefung(p.ShopId);
+                    this.ongoingIapTask = this.appStoreService.KaufePruefung(p.ShopId);
                     this.NotifyPropertyChanged(nameof(IapOngoing));
                 }
 

@@ -7,7 +7,7 @@ namespace de.brirotor.Heilpraktiker.Views;
 /// Expects a two-item list of a bool flag then a TimeSpan; any other shape, order or null yields
 /// false.
 /// </summary>
-public class CpcVisibleConverter2 : IValueConverter
+public class CpcVisibleConverter2 : IValueConverter, IMultiValueConverter
 {
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
@@ -22,6 +22,14 @@ public class CpcVisibleConverter2 : IValueConverter
     }
 
     public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+    {
+        throw new NotImplementedException();
+    }
+
+    public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
+        => Convert((object)values, targetType, parameter, culture);
+
+    public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
     {
         throw new NotImplementedException();
     }

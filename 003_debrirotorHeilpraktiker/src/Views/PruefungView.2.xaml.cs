@@ -17,6 +17,23 @@ public partial class PruefungView : ContentPage
     public PruefungView()
     {
         InitializeComponent();
+		HandlerChanged += (s, e) => { hidePruefen(); };
+
+#if IOS || ANDROID
+		// FAB erstellen
+		fab = new FloatingActionButton(this)
+		{
+			Text = "✓ Prüfen",
+			BackgroundColor = Colors.Blue,
+			TextColor = Colors.White,
+			IsVisible = false,  // Initial nicht sichtbar
+			Margin = new Thickness(20)
+		};
+
+		// FAB zum Layout hinzufügen
+		var mainGrid = (Grid)Content;
+		mainGrid.Children.Add(fab);
+#endif
     }
 #pragma warning restore CS8618 // Non-nullable field must contain a value when exiting constructor. Consider adding the 'required' modifier or declaring as nullable.
 
@@ -104,13 +121,13 @@ public partial class PruefungView : ContentPage
                                 {
                                     Name = "Portrait",
                                     StateTriggers = { new OrientationStateTrigger { Orientation = DisplayOrientation.Portrait } },
-                                    Setters = { new Setter { Property = View.MarginProperty, Value = new Thickness(0, 0) } }
+                                    Setters = { new Setter { Property = Microsoft.Maui.Controls.View.MarginProperty, Value = new Thickness(0, 0) } }
                                 },
                                 new VisualState
                                 {
                                     Name = "Landscape",
                                     StateTriggers = { new OrientationStateTrigger { Orientation = DisplayOrientation.Landscape } },
-                                    Setters = { new Setter { Property = View.MarginProperty, Value = new Thickness(0, 0) } }
+                                    Setters = { new Setter { Property = Microsoft.Maui.Controls.View.MarginProperty, Value = new Thickness(0, 0) } }
                                 }
                             }
                         }
@@ -266,6 +283,41 @@ public partial class PruefungView : ContentPage
         AntwortButton.SetAppTheme(Button.BorderColorProperty, AppResource("SystemGray"), AppResource("SystemGrayDark"));
         AntwortButton.SetAppTheme(Button.TextColorProperty, AppResource("DarkLabel"), AppResource("DarkLabelDark"));
         AntwortGrid.Children.Add(AntwortButton);
+
+        // Evaluates the exam once every question has a chosen answer; until then the help button
+        // leads to the question list (see hidePruefen).
+        CommitButton = new Button
+        {
+            Text = "✓ Prüfen",
+            Margin = new Thickness(4, 0, 0, 0),
+            Padding = new Thickness(8, 0, 8, 0),
+            FontFamily = "Avenir",
+            HeightRequest = 36,
+            CornerRadius = 18,
+            HorizontalOptions = LayoutOptions.Start,
+            VerticalOptions = LayoutOptions.Center,
+            IsVisible = false
+        };
+        Grid.SetRow(CommitButton, 1);
+        Grid.SetRowSpan(CommitButton, 2);
+        CommitButton.SetBinding(Button.CommandProperty, new Binding("AuswertungCommand", BindingMode.OneWay));
+        AntwortGrid.Children.Add(CommitButton);
+
+        HelpButton = new Button
+        {
+            Text = "?",
+            Margin = new Thickness(4, 0, 0, 0),
+            FontFamily = "Avenir",
+            HeightRequest = 36,
+            WidthRequest = 36,
+            CornerRadius = 18,
+            HorizontalOptions = LayoutOptions.Start,
+            VerticalOptions = LayoutOptions.Center
+        };
+        Grid.SetRow(HelpButton, 1);
+        Grid.SetRowSpan(HelpButton, 2);
+        HelpButton.SetBinding(Button.CommandProperty, new Binding("ShowFrageListe", BindingMode.OneWay));
+        AntwortGrid.Children.Add(HelpButton);
 
         var zeitSymbolLabel = new Label
         {

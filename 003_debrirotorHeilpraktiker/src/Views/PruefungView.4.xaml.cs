@@ -49,6 +49,11 @@ public partial class PruefungView : ContentPage
     var radioButtonTap = new TapGestureRecognizer();
     radioButtonTap.Tapped += FrageBuchstabeLabel_Clicked;
     radioButton.GestureRecognizers.Add(radioButtonTap);
+    radioButton.CheckedChanged += OnFrageAntwortChanged;
+    // The radio button's own tap checks it; a scored question keeps its answers, as the
+    // command's CanExecute says.
+    radioButton.SetBinding(VisualElement.IsEnabledProperty, new Binding("AktuelleFrage.IsBeantwortet", BindingMode.OneWay, new BoolNegationConverter(),
+      source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof (PruefungViewModel))));
 
     radioButton.ControlTemplate = new ControlTemplate(LoadRadioButtonTemplate);
     grid.Children.Add(radioButton);
@@ -165,9 +170,10 @@ public partial class PruefungView : ContentPage
       Light = GetResource(lightKey),
       Dark = GetResource(darkKey)
     };
-    // ProvideValue needs an IServiceProvider that yields an IProvideValueTarget; ThemeTarget
-    // supplies only that service, so the extension is used here outside XAML.
-    return ((IMarkupExtension<BindingBase>) extension).ProvideValue(new ThemeTarget(target, targetProperty));
+    // Outside XAML the extension's ProvideValue leaves Light and Dark unset (it needs XAML's
+    // converter service besides the IProvideValueTarget of ThemeTarget), so the colour of the
+    // current theme is bound instead.
+    return new Binding(".", source: Application.Current?.RequestedTheme == AppTheme.Dark ? extension.Dark : extension.Light);
   }
 
   private object GetResource(string key)

@@ -27,7 +27,7 @@ public partial class PruefungView : ContentPage
         border.SetBinding(VisualElement.BackgroundColorProperty, new Binding("BackgroundColor", source: RelativeBindingSource.TemplatedParent));
         border.SetBinding(Border.StrokeProperty, new Binding("BorderColor", source: RelativeBindingSource.TemplatedParent));
         border.HorizontalOptions = LayoutOptions.Start;
-        border.SetBinding(View.MarginProperty, new Binding("Margin", source: RelativeBindingSource.TemplatedParent));
+        border.SetBinding(Microsoft.Maui.Controls.View.MarginProperty, new Binding("Margin", source: RelativeBindingSource.TemplatedParent));
         border.SetBinding(VisualElement.OpacityProperty, new Binding("Opacity", source: RelativeBindingSource.TemplatedParent));
         border.SetBinding(VisualElement.RotationProperty, new Binding("Rotation", source: RelativeBindingSource.TemplatedParent));
         border.SetBinding(VisualElement.ScaleProperty, new Binding("Scale", source: RelativeBindingSource.TemplatedParent));

@@ -7,9 +7,8 @@ namespace de.brirotor.Heilpraktiker.Views;
 
 public partial class PruefungView : ContentPage
 {
-	public PruefungView(PruefungViewModel pruefung)
+	public PruefungView(PruefungViewModel pruefung) : this()
 	{   
-		InitializeComponent();
 
 		// A null view model is rejected here because the tap handlers and the toolbar command both
 		// read it.

@@ -19,4 +19,13 @@ namespace de.brirotor.Heilpraktiker.Views;
 public partial class PruefungView : global::Microsoft.Maui.Controls.ContentPage
 #pragma warning restore CS0108 // Member hides inherited member; missing new keyword
 {
+	private global::de.brirotor.Heilpraktiker.Views.PruefungView Root;
+	private global::Microsoft.Maui.Controls.Grid OuterStack;
+	private global::Microsoft.Maui.Controls.Grid FrageGrid;
+	private global::Microsoft.Maui.Controls.Grid AntwortGrid;
+	private global::Microsoft.Maui.Controls.Button AntwortButton;
+	private global::Microsoft.Maui.Controls.Button CommitButton;
+	private global::Microsoft.Maui.Controls.Button HelpButton;
+	private global::Microsoft.Maui.Controls.ScrollView AntwortListeScrollControl;
+	private global::Microsoft.Maui.Controls.StackLayout AntwortListeControl;
 }
