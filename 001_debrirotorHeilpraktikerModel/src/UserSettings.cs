@@ -37,6 +37,21 @@ namespace de.brirotor.Heilpraktiker.Model
             }
         }
 
+        /// <summary>
+        /// Prüfungsjahr des Benutzers; ohne Eintrag das laufende Jahr.
+        /// </summary>
+        public static int Jahr
+        {
+            get => Preferences.Get(nameof(Jahr), DateTime.Now.Year);
+            set => Preferences.Set(nameof(Jahr), value);
+        }
+
+        public static string Bundesland
+        {
+            get => Preferences.Get(nameof(Bundesland), "");
+            set => Preferences.Set(nameof(Bundesland), value);
+        }
+
         public static void ClearAllData()
         {
             // Removes every preference, so FirstStart reads as true again afterwards.

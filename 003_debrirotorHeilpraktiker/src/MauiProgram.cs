@@ -53,6 +53,21 @@ public static class MauiProgram
 		builder.Services.AddSingleton(AppStoreService.Instance);
 		builder.Services.AddSingleton<PruefungsListeView>();
 
+		// The question bank's part.
+		builder.Services.AddSingleton(_ => new Model.AccessLayer.CommandBased.HeilpraktikerAccess(new Model.Util.TraceExtender("Heilpraktiker"), new Model.Data.Connection()));
+		builder.Services.AddSingleton<Model.AccessLayer.IDbAccess>(sp => sp.GetRequiredService<Model.AccessLayer.CommandBased.HeilpraktikerAccess>());
+		builder.Services.AddSingleton<Model.AccessLayer.ITutorialAccess>(sp => sp.GetRequiredService<Model.AccessLayer.CommandBased.HeilpraktikerAccess>());
+		builder.Services.AddSingleton<Model.Licensing.Security>();
+		builder.Services.AddSingleton<Model.Licensing.LicenseService>();
+		builder.Services.AddSingleton<Model.Formatters.OverlayString.LabelFormatter>();
+		builder.Services.AddSingleton<Model.Formatters.OverlayString.InAppPurchaseFormatter>();
+		builder.Services.AddTransient<Collections.WrongQuestionCollections>();
+		builder.Services.AddSingleton<ViewModel.Factories.AppPageViewModelFactory>();
+		builder.Services.AddSingleton<ViewModel.Factories.NavigationStackBuilder>();
+		builder.Services.AddSingleton(sp => sp.GetRequiredService<ViewModel.Factories.AppPageViewModelFactory>().CreateAppShellViewModel(sp.GetRequiredService<Microsoft.Maui.Dispatching.IDispatcher>()));
+		builder.Services.AddSingleton<ViewModel.MainPageViewModel>();
+		builder.Services.AddTransient<View.MainPage>();
+
 		var app = builder.Build();
 
 		// Runs synchronously after the container is built and before the app is returned, so the

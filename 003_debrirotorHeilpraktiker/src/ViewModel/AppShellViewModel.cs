@@ -56,6 +56,8 @@ namespace de.brirotor.Heilpraktiker.ViewModel
             return licenceAccess.Licenses[examType];
         }
 
+        public IAsyncRelayCommand InitializedCommand => InitCommand;
+
         [RelayCommand]
         private async Task Init()
         {

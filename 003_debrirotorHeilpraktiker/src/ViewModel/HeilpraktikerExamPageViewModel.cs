@@ -48,6 +48,7 @@ namespace de.brirotor.Heilpraktiker.ViewModel
         /// A null questionRefID falls back to the shown question. With no shown question nothing
         /// changes and false is returned.
         /// </summary>
+        [RelayCommand]
         protected async Task<bool> RESET_WRONG_HANDELER(string? questionRefID)
         {
 

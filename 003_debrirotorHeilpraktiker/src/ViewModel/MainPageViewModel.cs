@@ -30,6 +30,14 @@ namespace de.brirotor.Heilpraktiker.ViewModel
             InitializedCommand.Execute(null);
         }
 
+        public IAsyncRelayCommand InitializedCommand => InitCommand;
+
+        /// <summary>
+        /// Opens the question bank's exam page for the chosen category.
+        /// </summary>
+        [RelayCommand]
+        private Task OpenExam(string leitungsreferenz) => StackBuilder.PushHeilpraktikerExamPageAsync(leitungsreferenz);
+
         private void OnClearCache()
         {
             CategoryQuestionCount.Clear();

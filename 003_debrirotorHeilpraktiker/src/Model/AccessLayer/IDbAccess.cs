@@ -39,6 +39,7 @@ namespace de.brirotor.Heilpraktiker.Model.AccessLayer
         /// token.
         /// </summary>
         Task<QuestionCollection> RandomizeQuestionsAsync(RandomPick requestedPick, CancellationToken cancellationToken = default);
+        Task<QuestionCollection> CreateQuestionPoolAsync(bool jumpAnsweredCorrectOnes, SubjectFilter subjects, LeitungsreferenzFilter leitungsreferenzen, YearFilter years, StateFilter states, string fragewahl);
        
 
     }

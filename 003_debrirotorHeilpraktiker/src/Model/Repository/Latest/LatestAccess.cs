@@ -60,7 +60,7 @@ namespace de.brirotor.Heilpraktiker.Model.Repository.Latest
                     DateTime.Now,
                     Value: formatter.Format("Messages"),
                     Title: formatter.Format("Title"),
-                    Date: formatter.Format("TitleTimeStamp", Format.DateFormat),
+                    Date: formatter.Format("TitleTimeStamp", Format.Format.DateFormat),
                     Url: formatter.Format("URL")
                    );
             }

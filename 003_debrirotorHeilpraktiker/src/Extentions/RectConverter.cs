@@ -1,0 +1,9 @@
+using Microsoft.Maui.Graphics;
+
+namespace de.brirotor.Heilpraktiker.Extentions
+{
+    /// <summary>
+    /// The exam frame's rectangle for portrait and for landscape.
+    /// </summary>
+    public record RectConverter(Rect Portrait, Rect Landscape);
+}

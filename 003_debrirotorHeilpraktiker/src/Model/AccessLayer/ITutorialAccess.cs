@@ -1,0 +1,6 @@
+namespace de.brirotor.Heilpraktiker.Model.AccessLayer
+{
+    public interface ITutorialAccess
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace de.brirotor.Heilpraktiker.Model.Data.Seeding
+{
+    /// <summary>Messenger message: the question bank was (re)seeded.</summary>
+    public interface IInitSeeding
+    {
+    }
+}
