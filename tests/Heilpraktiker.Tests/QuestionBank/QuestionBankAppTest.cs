@@ -30,7 +30,7 @@ public class QuestionBankAppTest
     {
         AppStartTest.StartApp();
         AppStartTest.Go("//fragenkatalog");
-        ((IShellContentController)Shell.Current.CurrentItem.CurrentItem.CurrentItem).GetOrCreateContent();
+        HostPlatform.Show(Shell.Current.CurrentItem.CurrentItem);
         AppStartTest.Idle();
     }
 
