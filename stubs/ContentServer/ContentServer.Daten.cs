@@ -25,13 +25,13 @@ public sealed partial class ContentServer
 		[Pruefung1] = new() { Titel = "Prüfung 1 – Grundlagen der Psychopathologie", Fragen = new()
 		{
 			F(101, "Welche Störung wird in der ICD-10 unter <b>F20</b> verschlüsselt?", 0b1,
-				"F20 ist die Schizophrenie. F31: bipolare affektive Störung, F42: Zwangsstörung, F50.0: Anorexia nervosa.",
+				"F20 ist die Schizophrenie. F31: bipolare affektive Störung, F42: Zwangsstörung, F50.0: Anorexia nervosa. Zum Nachschlagen: <a href='https://www.bfarm.de/DE/Kodiersysteme/Klassifikationen/ICD/ICD-10-GM/_node.html'>ICD-10-GM beim BfArM</a>.",
 				"Schizophrenie", "Bipolare affektive Störung", "Zwangsstörung", "Anorexia nervosa"),
 			F(102, "Welche der folgenden gehören zu den <b>formalen</b> Denkstörungen? Wählen Sie zwei Antworten.", 0b0101,
 				"Gedankenabreißen und Ideenflucht sind formale Denkstörungen; Wahnwahrnehmung ist eine inhaltliche Denkstörung, Zönästhesien sind Leibhalluzinationen.",
 				"Gedankenabreißen", "Wahnwahrnehmung", "Ideenflucht", "Zönästhesien"),
 			F(103, "Welche Aussagen zum Delir treffen zu?", 0b010,
-				"Das Delir beginnt meist akut, schwankt im Tagesverlauf und geht mit einer Bewusstseinsstörung einher; eine körperliche Ursache ist immer abzuklären.",
+				"Das Delir beginnt meist akut, schwankt im Tagesverlauf und geht mit einer Bewusstseinsstörung einher; eine körperliche Ursache ist immer abzuklären. Fragen zu dieser Aufgabe: <a href='mailto:fragen@trainer.example'>Schreiben Sie uns</a>.",
 				new[] { "Es beginnt meist akut.", "Die Symptomatik schwankt typischerweise im Tagesverlauf.", "Das Bewusstsein ist klar.", "Eine körperliche Ursache muss abgeklärt werden." },
 				"nur 1 und 2 sind richtig", "nur 1, 2 und 4 sind richtig", "nur 3 und 4 sind richtig", "alle Aussagen sind richtig"),
 		} },

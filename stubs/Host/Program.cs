@@ -2,11 +2,13 @@
 // screen and touch): it starts the content-server stand-in on 127.0.0.1, points the app at it,
 // starts the app through MauiProgram.CreateMauiApp and then prints the current page's title and
 // the texts of its tabs, toolbar items, labels, buttons and list rows, numbered. A number taps
-// that element, "back" goes back, an empty line or the end of input ends it. An alert prints
-// its text and choices and reads the answer. "--fresh" clears the app's data first.
+// that element, "back" goes back, an empty line or the end of input ends it. A list with pull to
+// refresh gets "[Aktualisieren]" (the pull), each link of a web view "Link: …" (its tap). An
+// alert prints its text and choices and reads the answer. "--fresh" clears the app's data first.
 using de.brirotor.Heilpraktiker;
 using de.brirotor.Heilpraktiker.Model;
 using Heilpraktiker.Stubs;
+using System.Text.RegularExpressions;
 using Microsoft.Maui.Controls.Internals;
 
 var dataFolder = Path.Combine(Environment.CurrentDirectory, "appdata");
@@ -95,8 +97,13 @@ static class Screen
                 return;
             case de.brirotor.Heilpraktiker.Controls.WebView web when !string.IsNullOrWhiteSpace(web.Html):
                 elements.Add(new(PlainText(web.Html), () => { }));
+                foreach (Match link in Regex.Matches(web.Html, "<a [^>]*href=['\"]([^'\"]+)['\"][^>]*>(.*?)</a>"))
+                    elements.Add(new($"Link: {PlainText(link.Groups[2].Value)} ({link.Groups[1].Value})",
+                        () => ((IWebView)web).Navigating(WebNavigationEvent.NewPage, link.Groups[1].Value)));
                 return;
             case ListView list:
+                if (list.IsPullToRefreshEnabled)
+                    elements.Add(new("[Aktualisieren]", () => ((IListViewController)list).SendRefreshing()));
                 WalkList(list, elements);
                 return;
         }

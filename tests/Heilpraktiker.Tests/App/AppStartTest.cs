@@ -77,9 +77,11 @@ public class AppStartTest
         var store = Plugin.InAppBilling.CrossInAppBilling.Current.Catalogue;
         var preis = store[ContentServer.Pruefung3];
         store[ContentServer.Pruefung3] = (2.99m, preis.Title);
+        var list = ((ContentPage)Shell.Current.CurrentPage).GetVisualTreeDescendants().OfType<ListView>().Single();
         try
         {
-            Liste.ReloadCommand.Execute(null);
+            // The pull gesture, as the platform passes it to the page's list.
+            ((IListViewController)list).SendRefreshing();
             Idle();
         }
         finally
@@ -87,7 +89,7 @@ public class AppStartTest
             store[ContentServer.Pruefung3] = preis;
         }
 
-        Assert.That(Liste.IsReloading, Is.False);
+        Assert.That(list.IsRefreshing, Is.False);
         Assert.That(Liste.Pruefungen[1].Single(p => p.ShopId == ContentServer.Pruefung3).PreisString, Is.EqualTo("2,99 €"));
     }
 
