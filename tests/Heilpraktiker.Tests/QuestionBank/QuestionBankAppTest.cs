@@ -133,18 +133,26 @@ public class QuestionBankAppTest
     }
 
     [Test]
-    public void ResettingAWrongRatingTakesItBack()
+    public void ThePageRatesAnAnswerWrongAndTakesTheRatingBack()
     {
         OpenExam("INFEKTK");
         var frage = Exam.ShownQuestion!.QuestionRefId;
+        Button AlsFalsch() => PageButtons.Single(b => b.Text == "Als falsch werten");
+        Button Zurueck() => PageButtons.Single(b => b.Text == "Wertung zurücknehmen");
+        Assert.That((AlsFalsch().IsVisible, Zurueck().IsVisible), Is.EqualTo((false, false)));
         Tap(Answer(right: true));
-        UiLoop.Current.Run(Exam.BOVB_WRONG_HANDLEREXECUTECommand.ExecuteAsync(null));
+
+        Tap(AlsFalsch());
+        Assert.That(Exam.StatisticViewString, Is.EqualTo("Richtig: 1  Falsch: 1"));
         Assert.That(Wait(Access.GetWrongsOfFairHpQuestion(frage)), Is.EqualTo(1));
 
-        UiLoop.Current.Run(Exam.RESET_WRONG_HANDELERCommand.ExecuteAsync(null));
-
-        Assert.That((Exam.RightAnsweredInCurrentSession, Exam.WrongAnsweredInCurrentSession, Exam.IsQuestionAnswered), Is.EqualTo((0, 0, false)));
+        Tap(Zurueck());
+        Assert.That((Exam.StatisticViewString, Exam.StatisticViewAndroidString), Is.EqualTo(("Richtig: 0  Falsch: 0", "✓ 0  ✗ 0")));
         Assert.That(Wait(Access.GetWrongsOfFairHpQuestion(frage)), Is.EqualTo(0));
+        Assert.That(AlsFalsch().IsVisible, Is.False);
+
+        Tap(Answer(right: false));
+        Assert.That(Exam.StatisticViewString, Is.EqualTo("Richtig: 0  Falsch: 1"));
         AppStartTest.Go("..");
     }
 }
