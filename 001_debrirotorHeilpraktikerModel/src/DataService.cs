@@ -224,7 +224,7 @@ namespace de.brirotor.Heilpraktiker.Model
 							// Products the store no longer lists lose their price and become
 							// hidden (IsGekauft null), unless already bought; GetPruefungen
 							// filters those out.
-							if (pruefung.Preis != "" || pruefung.IsGekauft == null && pruefung.IsKostenlos)
+							if (pruefung.Preis != "" || pruefung.IsGekauft == false || pruefung.IsGekauft == null && pruefung.IsKostenlos)
 							{
 								update = true;
 							}
@@ -309,7 +309,7 @@ namespace de.brirotor.Heilpraktiker.Model
 						// Sets the server gives no timestamp for are stored with -1, so any later
 						// timestamp triggers a download.
 						long time = -1;
-						updateTimes.TryGetValue(pr.ShopId, out time);
+						time = updateTimes.GetValueOrDefault(pr.ShopId, time);
 						pr.UpdateTime = time;
 						Database.SaveItem(pr);
                         PruefungChanged?.Invoke(this, new PruefungChangedEventArgs(pr));

@@ -112,8 +112,8 @@ namespace de.brirotor.Heilpraktiker.Model
                 lock (database)
                 {
                     bool retry = true;
-                    // Loops until a transaction can be begun, which fails while another one is
-                    // still open on this connection.
+                    // Loops until a transaction can be begun; one already open on this connection
+                    // can't close while the lock is held, so that error goes to the caller.
                     while (retry)
                     {
                         retry = false;
@@ -121,7 +121,7 @@ namespace de.brirotor.Heilpraktiker.Model
                         {
                             database.BeginTransaction();
                         }
-                        catch
+                        catch when (!database.IsInTransaction)
                         {
                             retry = true;
                         }
@@ -148,8 +148,9 @@ namespace de.brirotor.Heilpraktiker.Model
                     }
                     catch (Exception)
                     {
-                        // On failure the whole cascade is undone and the return value stays 0.
+                        // On failure the whole cascade is undone and 0 is returned.
                         database.Rollback();
+                        res = 0;
                     }
                 }
                 return res;
@@ -168,7 +169,7 @@ namespace de.brirotor.Heilpraktiker.Model
                         {
                             database.BeginTransaction();
                         }
-                        catch
+                        catch when (!database.IsInTransaction)
                         {
                             retry = true;
                         }
@@ -188,6 +189,7 @@ namespace de.brirotor.Heilpraktiker.Model
                     catch (Exception)
                     {
                         database.Rollback();
+                        res = 0;
                     }
                 }
                 return res;
@@ -206,7 +208,7 @@ namespace de.brirotor.Heilpraktiker.Model
                         {
                             database.BeginTransaction();
                         }
-                        catch
+                        catch when (!database.IsInTransaction)
                         {
                             retry = true;
                         }

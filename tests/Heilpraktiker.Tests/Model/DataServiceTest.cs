@@ -206,6 +206,28 @@ public class DataServiceTest
     }
 
     [Test]
+    public void AFailedSaveReportsNothingSaved()
+    {
+        // A question without answers fails after the set's row was written: all is undone.
+        var kaputt = new Pruefung { ShopId = "kaputt", Titel = "", Preis = "", Fragen = [new Frage { Id = 99 }] };
+        Assert.That(DataService.Database.SaveItem(kaputt), Is.EqualTo(0));
+        Assert.That(Gespeichert("kaputt"), Is.Null);
+
+        // A transaction left open on the connection: the save fails instead of spinning.
+        var connection = (SQLite.SQLiteConnection)typeof(PruefungenDatabase).GetField("database", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(DataService.Database)!;
+        connection.BeginTransaction();
+        try
+        {
+            var save = Task.Run(() => DataService.Database.SaveItem(new Pruefung { ShopId = "offen", Titel = "", Preis = "", Fragen = [] }));
+            Assert.That(() => save.Wait(TimeSpan.FromSeconds(5)), Throws.InstanceOf<AggregateException>());
+        }
+        finally
+        {
+            connection.Rollback();
+        }
+    }
+
+    [Test]
     public void UnlockingWakesAWaitingLock()
     {
         Assert.That(Data.TryLockPruefungsId(7), Is.True);
