@@ -64,6 +64,15 @@ namespace de.brirotor.Heilpraktiker.ViewModel
         [ObservableProperty]
         private string statisticViewString;
 
+        /// <summary>What the shown question counted, so taking its rating back takes that back.</summary>
+        protected int shownQuestionRightCount, shownQuestionWrongCount;
+
+        partial void OnIsQuestionAnsweredChanged(bool value)
+        {
+            // A question shown anew (next, new run, rating taken back) has counted nothing yet.
+            if (!value) shownQuestionRightCount = shownQuestionWrongCount = 0;
+        }
+
         /// <summary>
         /// The answers of the shown question go into AnswerSelectionGrid (once the page gave it).
         /// </summary>
@@ -115,6 +124,7 @@ namespace de.brirotor.Heilpraktiker.ViewModel
                 return Task.FromResult(false);
             }
             RightAnsweredInCurrentSession++;
+            shownQuestionRightCount++;
             UpdateStatistic();
             IsQuestionAnswered = true;
             return Task.FromResult(true);
@@ -144,6 +154,7 @@ namespace de.brirotor.Heilpraktiker.ViewModel
                 await dbAccess.SaveQuestionAsync(question.QuestionRefId);
             }
             WrongAnsweredInCurrentSession++;
+            shownQuestionWrongCount++;
             UpdateStatistic();
             IsQuestionAnswered = true;
             return true;

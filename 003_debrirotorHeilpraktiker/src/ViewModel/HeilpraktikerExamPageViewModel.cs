@@ -68,8 +68,8 @@ namespace de.brirotor.Heilpraktiker.ViewModel
 
 
                 //Counter updaten
-                RightAnsweredInCurrentSession--;
-                WrongAnsweredInCurrentSession--;
+                RightAnsweredInCurrentSession -= shownQuestionRightCount;
+                WrongAnsweredInCurrentSession -= shownQuestionWrongCount;
 
                 // Both statistic strings are rebuilt, the second with the Android flag, so both
                 // views show the new counts.

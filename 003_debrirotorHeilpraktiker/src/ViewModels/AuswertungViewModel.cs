@@ -77,10 +77,9 @@ namespace de.brirotor.Heilpraktiker.ViewModels
             var dauer = pruefung.CurrentDauer;
 
             this.AnzahlFragen = $"{anzahlFragen}";
-            // Integer percentage, truncated: 2 of 3 right gives 66%. A zero question count divides
-            // by zero.
-            this.AnzahlRichtig = $"{anzahlRichtig} ({anzahlRichtig * 100 / anzahlFragen}%)";
-            this.AnzahlFalsch = $"{anzahlFalsch} ({anzahlFalsch * 100 / anzahlFragen}%)";
+            // Integer percentage, truncated: 2 of 3 right gives 66%. Without questions it is 0%.
+            this.AnzahlRichtig = $"{anzahlRichtig} ({anzahlRichtig * 100 / Math.Max(anzahlFragen, 1)}%)";
+            this.AnzahlFalsch = $"{anzahlFalsch} ({anzahlFalsch * 100 / Math.Max(anzahlFragen, 1)}%)";
             // Formats as hours:minutes:seconds, so 1:05:30 for 65.5 minutes; whole days are not
             // shown.
             this.Dauer = $"{dauer:hh\\:mm\\:ss}";

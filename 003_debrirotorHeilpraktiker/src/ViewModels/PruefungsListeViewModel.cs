@@ -21,6 +21,7 @@ namespace de.brirotor.Heilpraktiker.ViewModels
             {
                 isReloading = value;
                 NotifyPropertyChanged(nameof(IsReloading));
+                (ReloadCommand as Command)?.ChangeCanExecute();
             }
         }
 

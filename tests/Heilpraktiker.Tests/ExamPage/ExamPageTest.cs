@@ -184,6 +184,11 @@ public class ExamPageTest
         // Back on the evaluation the question buttons are not doubled.
         AppStartTest.Go("..");
         Assert.That(Alle.OfType<Button>().Count(), Is.EqualTo(3));
+
+        // An unknown id evaluates the empty set.
+        var leer = new AuswertungViewModel(DataService.Instance);
+        leer.ApplyQueryAttributes(new Dictionary<string, object> { ["id"] = "-1" });
+        Assert.That((leer.AnzahlRichtig, leer.AnzahlFalsch), Is.EqualTo(("0 (0%)", "0 (0%)")));
     }
 
     [Test]

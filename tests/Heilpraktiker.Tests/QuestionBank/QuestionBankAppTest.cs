@@ -153,6 +153,13 @@ public class QuestionBankAppTest
 
         Tap(Answer(right: false));
         Assert.That(Exam.StatisticViewString, Is.EqualTo("Richtig: 0  Falsch: 1"));
+
+        // Taking back a wrong answer or a right one takes back only what it counted.
+        Tap(Zurueck());
+        Assert.That(Exam.StatisticViewString, Is.EqualTo("Richtig: 0  Falsch: 0"));
+        Wait(Exam.RIGHT_HANDLEREXECUTE());
+        Tap(Zurueck());
+        Assert.That(Exam.StatisticViewString, Is.EqualTo("Richtig: 0  Falsch: 0"));
         AppStartTest.Go("..");
     }
 }

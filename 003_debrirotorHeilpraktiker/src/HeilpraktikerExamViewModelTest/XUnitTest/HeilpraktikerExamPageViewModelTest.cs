@@ -30,6 +30,7 @@ namespace HeilpraktikerExamViewModelTest.XUnitTest
         {
             // A new mock per test, so setups do not carry over from an earlier case.
             dbAccessDouble = new Mock<IDbAccess>();
+            collection = new QuestionCollection();
 
             // Each question is named after its field, so the six can be told apart in test output.
             question1 = new SimulatedQuestion(nameof(question1));
@@ -77,7 +78,12 @@ namespace HeilpraktikerExamViewModelTest.XUnitTest
             viewModel.QuestionCount = collection.Count;
             viewModel.ItemTemplateSelector = new();
 
-            viewModel.RunAsyncCommand.Execute(null);
+            await viewModel.RunAsyncCommand.ExecuteAsync(null);
+            Assert.That((viewModel.ShownQuestion, viewModel.Filter.QuestionCount), Is.EqualTo((question1, 6)));
+            Assert.That(viewModel.StatisticViewString, Is.EqualTo("Richtig: 0  Falsch: 0"));
+
+            await viewModel.WRONG_HANDLEREXECUTECommand.ExecuteAsync(null);
+            dbAccessDouble.Verify(x => x.SaveQuestionAsync(question1.QuestionRefId), saveWrongAnswers ? Times.Once() : Times.Never());
         }
 
 
