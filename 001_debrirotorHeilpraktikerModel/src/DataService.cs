@@ -71,7 +71,7 @@ namespace de.brirotor.Heilpraktiker.Model
 
 		public string? CurrentVollversionPreisString =>
 			currentVollversion != null 
-			&& vollversionsIds.TryGetValue(currentVollversion.Value, out (string, string) vId) 
+			&& vollversionsIds?.TryGetValue(currentVollversion.Value, out (string, string) vId) == true
 				? vId.Item1 : null;
 
 		public event EventHandler<PruefungChangedEventArgs> PruefungChanged;
