@@ -203,8 +203,8 @@ public partial class AppStoreService
             var connected = await billing.ConnectAsync().ConfigureAwait(false);
             if (!connected) return false;
 
-            var pId0 = SystemConfiguration.CurrentSystemType == SystemType.Android ? pruefung.ToLower() : pruefung;
-            var purchase = await billing.PurchaseAsync(pId0, ItemType.InAppPurchase).ConfigureAwait(false);
+            var productId = SystemConfiguration.CurrentSystemType == SystemType.Android ? pruefung.ToLower() : pruefung;
+            var purchase = await billing.PurchaseAsync(productId, ItemType.InAppPurchase).ConfigureAwait(false);
 
             if (purchase == null) return false;
 

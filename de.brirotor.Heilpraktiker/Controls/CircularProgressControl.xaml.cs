@@ -63,21 +63,20 @@ public partial class CircularProgressControl : ContentView
         var R = c.Richtig;
         var F = c.Falsch;
         var min = Math.Min(c.Height, c.Width);
-        // Despite its name, diameter is used as the arc radius. It is reduced by the ring's stroke
-        // so the slices stay inside the ring.
-        var diameter = min / 2 - c.Border.StrokeThickness;
+        // The arc radius is reduced by the ring's stroke so the slices stay inside the ring.
+        var radius = min / 2 - c.Border.StrokeThickness;
         c.MainGrid.WidthRequest = c.MainGrid.HeightRequest = min;
 
         // Update the geometry of the progress display
         c.RightFigure.StartPoint = new Point(min / 2, min / 2);
         ((LineSegment)c.RightFigure.Segments[0]).Point = new Point(min / 2, 2);
         ArcSegment arc = (ArcSegment)c.RightFigure.Segments[1];
-        arc.Size = new Size(diameter, diameter);
+        arc.Size = new Size(radius, radius);
         // The fraction becomes a clockwise angle from the top. For R=1 and Total=4 the angle is
-        // -π/2, so the endpoint is at (min/2 + diameter, min/2), a quarter turn from the top.
+        // -π/2, so the endpoint is at (min/2 + radius, min/2), a quarter turn from the top.
         double angle = -(R / (double)c.Total) * 2 * Math.PI;
-        arc.Point = new Point(min / 2 + diameter * Math.Cos(angle + Math.PI / 2), 
-            min / 2 - diameter * Math.Sin(angle + Math.PI / 2));
+        arc.Point = new Point(min / 2 + radius * Math.Cos(angle + Math.PI / 2), 
+            min / 2 - radius * Math.Sin(angle + Math.PI / 2));
         // Without the large-arc flag, a slice covering more than half the circle would be drawn as
         // the short way round.
         arc.IsLargeArc = ((double)R / (double)c.Total) > 0.5;
@@ -91,12 +90,12 @@ public partial class CircularProgressControl : ContentView
         // The false slice starts where the right slice's arc ended, so that point must be read
         // before arc is reassigned here.
         arc = (ArcSegment)c.FalseFigure.Segments[1];
-        arc.Size = new Size(diameter, diameter);
+        arc.Size = new Size(radius, radius);
         // The false slice ends at the combined share R+F, so it follows directly after the right
         // slice.
         angle = -((double)(R + F) / (double)c.Total) * 2 * Math.PI;
-        arc.Point = new Point(min / 2 + diameter * Math.Cos(angle + Math.PI / 2), 
-            min / 2 - diameter * Math.Sin(angle + Math.PI / 2));
+        arc.Point = new Point(min / 2 + radius * Math.Cos(angle + Math.PI / 2), 
+            min / 2 - radius * Math.Sin(angle + Math.PI / 2));
         arc.IsLargeArc = ((double)F / (double)c.Total) > 0.5;
         ((LineSegment)c.FalseFigure.Segments[2]).Point = c.FalseFigure.StartPoint;
         c.FalsePath.IsVisible = F > 0;

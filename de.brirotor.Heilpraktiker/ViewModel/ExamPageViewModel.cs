@@ -1,5 +1,5 @@
 using de.brirotor.Heilpraktiker.Collections;
-using de.brirotor.Heilpraktiker.Extentions;
+using de.brirotor.Heilpraktiker.Extensions;
 using de.brirotor.Heilpraktiker.Model.AccessLayer;
 using de.brirotor.Heilpraktiker.Model.Formatters.OverlayString;
 using de.brirotor.Heilpraktiker.Model.Licensing;
@@ -29,7 +29,7 @@ namespace de.brirotor.Heilpraktiker.ViewModel
 
         public RectConverter CurrentFrameConverter { get; protected set; }
 
-        public LeitungsreferenzFilter LeitusngRefFilter { get; } = new();
+        public LeitungsreferenzFilter LeitungsRefFilter { get; } = new();
 
         /// <summary>The pick of the last run.</summary>
         public RandomPick Filter { get; private set; } = new();
@@ -93,7 +93,7 @@ namespace de.brirotor.Heilpraktiker.ViewModel
 
         async Task RunAsync()
         {
-            Filter = new RandomPick { LeitungsreferenzFilter = LeitusngRefFilter, QuestionCount = QuestionCount };
+            Filter = new RandomPick { LeitungsreferenzFilter = LeitungsRefFilter, QuestionCount = QuestionCount };
             questions = await dbAccess.RandomizeQuestionsAsync(Filter);
             PassedQuestionCount = 0;
             RightAnsweredInCurrentSession = 0;

@@ -1,5 +1,5 @@
 using de.brirotor.Heilpraktiker.Collections;
-using de.brirotor.Heilpraktiker.Extentions;
+using de.brirotor.Heilpraktiker.Extensions;
 using de.brirotor.Heilpraktiker.Model;
 using de.brirotor.Heilpraktiker.Model.AccessLayer;
 using de.brirotor.Heilpraktiker.Model.Formatters.OverlayString;
@@ -49,7 +49,7 @@ namespace de.brirotor.Heilpraktiker.ViewModel
         /// changes and false is returned.
         /// </summary>
         [RelayCommand]
-        protected async Task<bool> RESET_WRONG_HANDELER(string? questionRefID)
+        protected async Task<bool> RESET_WRONG_HANDLER(string? questionRefID)
         {
 
 

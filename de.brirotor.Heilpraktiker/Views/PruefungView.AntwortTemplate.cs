@@ -26,7 +26,7 @@ public partial class PruefungView : ContentPage
 
     var gridTap = new TapGestureRecognizer();
     // A tap anywhere in the row goes to the same handler, not only a tap on the button.
-    gridTap.Tapped += ViewCell_Tapped;
+    gridTap.Tapped += AntwortRow_Tapped;
     grid.GestureRecognizers.Add(gridTap);
 
     grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
@@ -47,7 +47,7 @@ public partial class PruefungView : ContentPage
     radioButton.Style = CreateAntwortStyle(typeof(RadioButton), RadioButton.TextColorProperty);
 
     var radioButtonTap = new TapGestureRecognizer();
-    radioButtonTap.Tapped += FrageBuchstabeLabel_Clicked;
+    radioButtonTap.Tapped += RadioButton_Tapped;
     radioButton.GestureRecognizers.Add(radioButtonTap);
     radioButton.CheckedChanged += OnFrageAntwortChanged;
     // The radio button's own tap checks it; a scored question keeps its answers, as the

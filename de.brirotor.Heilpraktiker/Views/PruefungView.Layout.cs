@@ -17,7 +17,7 @@ public partial class PruefungView : ContentPage
     public PruefungView()
     {
         InitializeComponent();
-		HandlerChanged += (s, e) => { hidePruefen(); };
+		HandlerChanged += (s, e) => { UpdatePruefenVisibility(); };
 
 #if IOS || ANDROID
 		// FAB erstellen
@@ -285,7 +285,7 @@ public partial class PruefungView : ContentPage
         AntwortGrid.Children.Add(AntwortButton);
 
         // Evaluates the exam once every question has a chosen answer; until then the help button
-        // leads to the question list (see hidePruefen).
+        // leads to the question list (see UpdatePruefenVisibility).
         CommitButton = new Button
         {
             Text = "✓ Prüfen",

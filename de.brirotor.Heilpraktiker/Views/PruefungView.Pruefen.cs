@@ -19,10 +19,10 @@ public partial class PruefungView : ContentPage
 		if (!radioButton.IsChecked) return;
 
 		frageAntwort.IsGewaehlt = true;
-		hidePruefen();
+		UpdatePruefenVisibility();
 	}
 
-	private void hidePruefen()
+	private void UpdatePruefenVisibility()
 	{
 		if (BindingContext is not PruefungViewModel model) return;
 

@@ -32,37 +32,37 @@ public partial class PruefungView : ContentPage
 	/// A row tap and a radio button click both route to the same command, so selection logic stays
 	/// in the view model; the sender's binding context must be the answer.
 	/// </summary>
-	private void ViewCell_Tapped(object sender, EventArgs e)
+	private void AntwortRow_Tapped(object sender, EventArgs e)
     {
         PruefungViewModel? model = (BindingContext as PruefungViewModel);
         if (model != null)
         {
-			VisualElement? radio = sender as VisualElement;
-            if (radio != null)
+			VisualElement? element = sender as VisualElement;
+            if (element != null)
             {
-                AntwortViewModel? buchstabe = (radio.BindingContext as AntwortViewModel);
-                if (buchstabe != null)
+                AntwortViewModel? antwort = (element.BindingContext as AntwortViewModel);
+                if (antwort != null)
                 {
                     // Skipping when CanExecute is false lets the view model block changes, for
                     // example after evaluation.
-                    if (model.ChangeAntwortSelectedCommand.CanExecute(buchstabe))
+                    if (model.ChangeAntwortSelectedCommand.CanExecute(antwort))
                     {
-                        model.ChangeAntwortSelectedCommand.Execute(buchstabe);
+                        model.ChangeAntwortSelectedCommand.Execute(antwort);
                     }
                 }
             }
         }
 	}
 
-    private void FrageBuchstabeLabel_Clicked(object sender, EventArgs e)
+    private void RadioButton_Tapped(object sender, EventArgs e)
     {
         PruefungViewModel? model = (BindingContext as PruefungViewModel);
         if (model != null)
         {
-            RadioButton? buchstabe = sender as RadioButton;
-            if (buchstabe != null)
+            RadioButton? radioButton = sender as RadioButton;
+            if (radioButton != null)
             {
-				AntwortViewModel? antwort = (buchstabe.BindingContext as AntwortViewModel);
+				AntwortViewModel? antwort = (radioButton.BindingContext as AntwortViewModel);
                 if (antwort != null)
                 {
                     if (model.ChangeAntwortSelectedCommand.CanExecute(antwort))

@@ -73,7 +73,7 @@ namespace HeilpraktikerExamViewModelTest.XUnitTest
                 new InAppPurchaseFormatter());
 
             viewModel.SaveWrongAnswers = saveWrongAnswers;
-            viewModel.LeitusngRefFilter.Add("TESTVALUE");
+            viewModel.LeitungsRefFilter.Add("TESTVALUE");
             // QuestionCount is taken from the stubbed collection so both sides agree.
             viewModel.QuestionCount = collection.Count;
             viewModel.ItemTemplateSelector = new();

@@ -11,7 +11,7 @@ namespace de.brirotor.Heilpraktiker.ViewModel.Factories
         public async Task PushHeilpraktikerExamPageAsync(params string[] leitungsreferenzen)
         {
             var viewModel = pageViewModelFactory.CreateHeilpraktikerExamPageViewModel();
-            viewModel.LeitusngRefFilter.AddRange(leitungsreferenzen);
+            viewModel.LeitungsRefFilter.AddRange(leitungsreferenzen);
             await Shell.Current.Navigation.PushAsync(new HeilpraktikerExamPage(viewModel));
             await viewModel.RunAsyncCommand.ExecuteAsync(null);
         }

@@ -1,6 +1,6 @@
 using Microsoft.Maui.Graphics;
 
-namespace de.brirotor.Heilpraktiker.Extentions
+namespace de.brirotor.Heilpraktiker.Extensions
 {
     /// <summary>
     /// The exam frame's rectangle for portrait and for landscape.

@@ -7,7 +7,7 @@ namespace de.brirotor.Heilpraktiker.Views;
 /// Expects a two-item list of a bool flag then a TimeSpan; any other shape, order or null yields
 /// false.
 /// </summary>
-public class CpcVisibleConverter2 : IValueConverter, IMultiValueConverter
+public class CpcVisibleConverter : IValueConverter, IMultiValueConverter
 {
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {

@@ -6,9 +6,9 @@ namespace de.brirotor.Heilpraktiker.Messages
     /// <summary>
     /// Messenger message carrying one tracing Activity as its value.
     /// </summary>
-    public class ActivityInstumentedMessage : ValueChangedMessage<de.brirotor.Heilpraktiker.Shared.Models.Tracing.Activity>
+    public class ActivityInstrumentedMessage : ValueChangedMessage<de.brirotor.Heilpraktiker.Shared.Models.Tracing.Activity>
     {
-        public ActivityInstumentedMessage(de.brirotor.Heilpraktiker.Shared.Models.Tracing.Activity value) : base(value)
+        public ActivityInstrumentedMessage(de.brirotor.Heilpraktiker.Shared.Models.Tracing.Activity value) : base(value)
         {
         }
     }
