@@ -146,7 +146,7 @@ namespace de.brirotor.Heilpraktiker.Model
 		public void PruefungGekauft(string shopId)
 		{
 			// Any full-version tier product unlocks every set instead of a single one.
-			if (shopId.StartsWith("de.jalrera.hppsych.vollversion_"))
+			if (shopId.StartsWith(AppStoreService.VollversionPrefix))
 			{
 				VollversionFreischalten();
 				return;
@@ -308,19 +308,17 @@ namespace de.brirotor.Heilpraktiker.Model
 						}
 						// Sets the server gives no timestamp for are stored with -1, so any later
 						// timestamp triggers a download.
-						long time = -1;
-						time = updateTimes.GetValueOrDefault(pr.ShopId, time);
-						pr.UpdateTime = time;
+						pr.UpdateTime = updateTimes.GetValueOrDefault(pr.ShopId, -1);
 						Database.SaveItem(pr);
                         PruefungChanged?.Invoke(this, new PruefungChangedEventArgs(pr));
                     }
                 }
 
                 // Aktuelle Vollversion ermitteln
-                produkte = await AppStoreService.Instance.GetVerfuegbarePruefungen(Enumerable.Range(1, 12).Select(i => $"de.jalrera.hppsych.vollversion_{i * 10:d3}").ToList()) ?? new();
+                produkte = await AppStoreService.Instance.GetVerfuegbarePruefungen(Enumerable.Range(1, 12).Select(i => $"{AppStoreService.VollversionPrefix}{i * 10:d3}").ToList()) ?? new();
 				// The last three characters of the product id are the tier, e.g. "vollversion_070"
 				// maps to key 70 with (price string, product id).
-				vollversionsIds = produkte?.ToDictionary(p => int.Parse(p.Key.Substring(p.Key.Length - 3, p.Key.Length - (p.Key.Length - 3))), p => (p.Value.Item2, p.Key));
+				vollversionsIds = produkte?.ToDictionary(p => int.Parse(p.Key.Substring(p.Key.Length - 3)), p => (p.Value.Item2, p.Key));
 				UpdateVollversionPreis();
             }
 		}
@@ -428,7 +426,7 @@ namespace de.brirotor.Heilpraktiker.Model
 
 		private async Task<Pruefung?> DownloadPruefung(string shopId)
 		{
-			var xml = @$"<?xml version=""1.0"" encoding=""UTF-8"" standalone=""no""?><SOAP-ENV:Envelope xmlns:SOAP-ENV=""http://schemas.xmlsoap.org/soap/envelope/"" xmlns:tns=""http://www.trainer.example/WebService/Soap"" xmlns:soap=""http://schemas.xmlsoap.org/wsdl/soap/"" xmlns:xsd=""http://www.w3.org/2001/XMLSchema"" xmlns:soapenc=""http://schemas.xmlsoap.org/soap/encoding/"" xmlns:wsdl=""http://schemas.xmlsoap.org/wsdl/"" xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"" ><SOAP-ENV:Body><mns:getPruefung xmlns:mns=""urn:jalrera"" SOAP-ENV:encodingStyle=""http://schemas.xmlsoap.org/soap/encoding/""><id xsi:type=""xsd:string"">{shopId}</id><programm xsi:type=""xsd:string"">{"asd"}</programm></mns:getPruefung></SOAP-ENV:Body></SOAP-ENV:Envelope>";
+			var xml = @$"<?xml version=""1.0"" encoding=""UTF-8"" standalone=""no""?><SOAP-ENV:Envelope xmlns:SOAP-ENV=""http://schemas.xmlsoap.org/soap/envelope/"" xmlns:tns=""http://www.trainer.example/WebService/Soap"" xmlns:soap=""http://schemas.xmlsoap.org/wsdl/soap/"" xmlns:xsd=""http://www.w3.org/2001/XMLSchema"" xmlns:soapenc=""http://schemas.xmlsoap.org/soap/encoding/"" xmlns:wsdl=""http://schemas.xmlsoap.org/wsdl/"" xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"" ><SOAP-ENV:Body><mns:getPruefung xmlns:mns=""urn:jalrera"" SOAP-ENV:encodingStyle=""http://schemas.xmlsoap.org/soap/encoding/""><id xsi:type=""xsd:string"">{shopId}</id><programm xsi:type=""xsd:string"">asd</programm></mns:getPruefung></SOAP-ENV:Body></SOAP-ENV:Envelope>";
 			string url = WebServiceUrl;
 			string soapAction = @"https://www.trainer.example/WebService/Soap/service.wsdl";
 

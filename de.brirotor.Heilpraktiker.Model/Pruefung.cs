@@ -16,10 +16,7 @@ namespace de.brirotor.Heilpraktiker.Model
         /// </summary>
         Anzeigen = Uebung
     }
-}
 
-namespace de.brirotor.Heilpraktiker.Model
-{
     /// <summary>
     /// Exam with its questions; Id is resolved through ShopId when saving, so ShopId acts as the
     /// real identity.

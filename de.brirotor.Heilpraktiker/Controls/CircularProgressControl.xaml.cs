@@ -79,7 +79,7 @@ public partial class CircularProgressControl : ContentView
             min / 2 - radius * Math.Sin(angle + Math.PI / 2));
         // Without the large-arc flag, a slice covering more than half the circle would be drawn as
         // the short way round.
-        arc.IsLargeArc = ((double)R / (double)c.Total) > 0.5;
+        arc.IsLargeArc = (double)R / c.Total > 0.5;
         ((LineSegment)c.RightFigure.Segments[2]).Point = c.RightFigure.StartPoint;
         // With R=0 the arc's start and end points coincide, so the slice is hidden.
         c.RightPath.IsVisible = R > 0;
@@ -93,10 +93,10 @@ public partial class CircularProgressControl : ContentView
         arc.Size = new Size(radius, radius);
         // The false slice ends at the combined share R+F, so it follows directly after the right
         // slice.
-        angle = -((double)(R + F) / (double)c.Total) * 2 * Math.PI;
+        angle = -((double)(R + F) / c.Total) * 2 * Math.PI;
         arc.Point = new Point(min / 2 + radius * Math.Cos(angle + Math.PI / 2), 
             min / 2 - radius * Math.Sin(angle + Math.PI / 2));
-        arc.IsLargeArc = ((double)F / (double)c.Total) > 0.5;
+        arc.IsLargeArc = (double)F / c.Total > 0.5;
         ((LineSegment)c.FalseFigure.Segments[2]).Point = c.FalseFigure.StartPoint;
         c.FalsePath.IsVisible = F > 0;
     }

@@ -62,7 +62,7 @@ public class WebView : Microsoft.Maui.Controls.WebView
     /// Read once when the type is first used, so Application.Current and its handler must already
     /// exist by then.
     /// </summary>
-    private static readonly double FontSize = ((Application.Current!.Handler!.MauiContext!.Services.GetService<IFontManager>()!.DefaultFontSize));
+    private static readonly double FontSize = Application.Current!.Handler!.MauiContext!.Services.GetService<IFontManager>()!.DefaultFontSize;
 
     /// <summary>
     /// This path only resolves inside an Android app package, where bundled assets are served under

@@ -35,7 +35,7 @@ public partial class HeilpraktikerExamPage : ContentPage
         var toggleButton = (Button)sender;
 
 
-        ((VisualElement)toggleButton)!.IsEnabled = false;
+        toggleButton.IsEnabled = false;
 
     }
 }

@@ -11,9 +11,8 @@ namespace de.brirotor.Heilpraktiker.ViewModels
         /// </summary>
         public static string ToRgbHex(this Color color)
         {
-            var rgb = "#";
             var hex = color.ToHex();
-            return rgb + hex.Substring(3, hex.Length - 3);
+            return "#" + hex.Substring(3);
         }
     }
 }

@@ -139,7 +139,7 @@ namespace de.brirotor.Heilpraktiker.ViewModels
 
             this.SettingsCommand = new Command(async () =>
             {
-                await Shell.Current.GoToAsync($"settings");
+                await Shell.Current.GoToAsync("settings");
             });
 
             this.ReloadCommand = new Command(async () =>

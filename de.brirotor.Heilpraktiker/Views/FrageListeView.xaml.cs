@@ -29,8 +29,7 @@ public partial class FrageListeView : ContentPage
         // NewItems is null for Reset or Remove notifications, so this handler assumes the
         // collection only ever receives additions; each added item appends one button in arrival
         // order.
-        var newItems = e.NewItems!;
-        foreach (InternFrage item in newItems)
+        foreach (InternFrage item in e.NewItems!)
         {
             string btnColor;
             // Unanswered questions use the "Gewaehlt" colour; answered ones are "Richtig" or
@@ -69,11 +68,10 @@ public partial class FrageListeView : ContentPage
 
             // Each colour key needs a matching "Dark" resource, e.g. "Richtig" and "RichtigDark";
             // a missing key throws when the button is built.
-            string DarkLook = btnColor + "Dark";
             btn.SetAppThemeColor(
                 BackgroundColorProperty,
                 (Color)Application.Current!.Resources[btnColor],
-                (Color)Application.Current!.Resources[DarkLook]);
+                (Color)Application.Current!.Resources[btnColor + "Dark"]);
             btn.SetAppThemeColor(
                 Button.TextColorProperty,
                 (Color)Application.Current!.Resources["LightLabel"],
@@ -92,7 +90,7 @@ public partial class FrageListeView : ContentPage
         {
             if (BindingContext is FrageListeViewModel viewModel)
             {
-                if (args.Item as InternFrage is InternFrage internFrage)
+                if (args.Item is InternFrage internFrage)
                 {
                     viewModel.SelectFrageCommand.Execute(internFrage.Nr);
                 }
